@@ -375,6 +375,7 @@ namespace PreviewDialogs
 		public string Filter
 		{
 			get { return m_strFilter; }
+			set { m_strFilter = value; }
 		}
 		//Property check file exists
 		[DefaultValue(true),
@@ -528,7 +529,7 @@ namespace PreviewDialogs
 			unsafe { hParent = new IntPtr(Module1.GetActiveWindow()); }
             m_ofn.hwndOwner = hParent;
     
-			if (Module1.GetSaveFileNameA(m_ofn) != true)
+			if (GetFileName(m_ofn) != true)
 				return DialogResult.Cancel;
 			else
 				return DialogResult.OK;

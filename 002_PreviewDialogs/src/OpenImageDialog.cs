@@ -1,0 +1,20 @@
+using System.ComponentModel;
+
+namespace PreviewDialogs
+{
+	/// <summary>
+	///OpenImageDialog displays a file open dialog with preview of selected image.
+	/// </summary>
+	public class OpenImageDialog : SaveImageDialog
+	{
+		public OpenImageDialog(IContainer container) : base(container)
+		{
+		}
+
+		//Shows Win32 open file dialog
+		internal override bool GetFileName(OpenFileName ofn)
+		{
+			return Module1.GetOpenFileNameA(ofn);
+		}
+	}
+}
