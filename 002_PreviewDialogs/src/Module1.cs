@@ -40,7 +40,7 @@ internal class Module1
 	[DllImport("User32.dll")]
 	unsafe public static extern HWND__* GetParent( HWND__* p0 );
 	[DllImport("User32.dll")]
-	unsafe public static extern int SendMessageA( HWND__* p0, uint p1, uint p2, int p3 );
+	unsafe public static extern int SendMessageA( HWND__* p0, uint p1, uint p2, System.IntPtr p3 );
 	[DllImport("User32.dll")]
 	unsafe public static extern int SetPropA( HWND__* p0 , sbyte* p1 , void* p2 );
 	[DllImport("User32.dll")]
@@ -63,5 +63,5 @@ internal class Module1
 }
 namespace PreviewDialogs
 {
-	unsafe internal delegate int OFNHookProcDelegate (HWND__* hdlg, ushort uiMsg, uint wParam, int lParam);
+	unsafe internal delegate int OFNHookProcDelegate (HWND__* hdlg, ushort uiMsg, uint wParam, System.IntPtr lParam);
 }

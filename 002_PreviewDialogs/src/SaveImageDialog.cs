@@ -358,7 +358,6 @@ namespace PreviewDialogs
 				else
 				{
 					m_strFileName = (string)value.Clone();
-					m_ofn.lpstrFile = value;
 				}
 			}
 		}

@@ -3,18 +3,19 @@ using System.Runtime.InteropServices;
 
 namespace PreviewDialogs
 {
-	//Win32 OPENFILENAME structure for GetOpenFileNameA and GetSaveFileNameA
+	//Win32 OPENFILENAME structure for GetOpenFileNameA and GetSaveFileNameA; lpstrFilter and lpstrFile
+	//are buffers of their own, as their strings hold '\0's
 	[StructLayout(LayoutKind.Sequential, CharSet=CharSet.Ansi)]
 	internal class OpenFileName
 	{
 		public int lStructSize;
 		public IntPtr hwndOwner;
 		public IntPtr hInstance;
-		public string lpstrFilter;
+		public IntPtr lpstrFilter;
 		public string lpstrCustomFilter;
 		public int nMaxCustFilter;
 		public int nFilterIndex;
-		public string lpstrFile;
+		public IntPtr lpstrFile;
 		public int nMaxFile;
 		public string lpstrFileTitle;
 		public int nMaxFileTitle;
@@ -30,6 +31,13 @@ namespace PreviewDialogs
 		public IntPtr pvReserved;
 		public int dwReserved;
 		public int FlagsEx;
+
+		//Frees the buffers of lpstrFilter and lpstrFile
+		~OpenFileName()
+		{
+			Marshal.FreeHGlobal(lpstrFilter);
+			Marshal.FreeHGlobal(lpstrFile);
+		}
 	}
 
 	//Opaque Win32 handles
@@ -38,6 +46,22 @@ namespace PreviewDialogs
 	internal struct HBITMAP__ { }
 	internal struct HICON__ { }
 	internal struct HINSTANCE__ { }
+
+	//Win32 NMHDR structure
+	internal unsafe struct tagNMHDR
+	{
+		public HWND__* hwndFrom;
+		public UIntPtr idFrom;
+		public int code;
+	}
+
+	//Win32 OFNOTIFY structure, the lParam of the dialog's WM_NOTIFY
+	internal struct _OFNOTIFYA
+	{
+		public tagNMHDR hdr;
+		public IntPtr lpOFN;
+		public IntPtr pszFile;
+	}
 
 	//Win32 RECT structure
 	internal struct tagRECT
