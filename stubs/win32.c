@@ -2,7 +2,7 @@
    calls that Module1.cs declares. It is not Windows. It plays the dialog from a script of the
    user's actions, one a line, from the file named by WIN32STUB_INPUT, else standard input, and
    prints what the dialog shows to standard output, or appends it to the file named by
-   WIN32STUB_OUTPUT. Actions: select PATH, type N, help, ok, cancel. */
+   WIN32STUB_OUTPUT. Actions: select PATH, type N, help, preview, ok, cancel. */
 #include <stdarg.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -11,8 +11,17 @@
 #include <unistd.h>
 #include <sys/stat.h>
 
+#define WM_DRAWITEM 0x002B
 #define WM_NOTIFY 0x004E
 #define WM_INITDIALOG 0x0110
+#define WM_COMMAND 0x0111
+#define BN_CLICKED 0
+#define ODT_BUTTON 4
+#define ODT_STATIC 5
+#define ODA_DRAWENTIRE 1
+#define ODS_DISABLED 4
+#define SWP_HIDEWINDOW 0x0080
+#define DFCS_INACTIVE 0x0100
 #define CDN_FIRST (0U - 601U)
 #define CDN_SELCHANGE (CDN_FIRST - 1)
 #define CDN_FOLDERCHANGE (CDN_FIRST - 2)
@@ -29,7 +38,29 @@ typedef struct window
 {
 	struct window *parent;
 	intptr_t msgresult;
+	int id, type, left, top, right, bottom, enabled, visible, dirty;
 } HWND;
+
+/* a device context: a control's own, or a memory one */
+typedef struct
+{
+	HWND *window;
+	void *selected;
+} HDC;
+
+typedef struct
+{
+	int left, top, right, bottom;
+} RECT;
+
+typedef struct
+{
+	unsigned CtlType, CtlID, itemID, itemAction, itemState;
+	HWND *hwndItem;
+	HDC *hDC;
+	RECT rcItem;
+	uintptr_t itemData;
+} DRAWITEMSTRUCT;
 
 typedef int (*HOOKPROC)(HWND *hdlg, unsigned msg, uintptr_t wParam, intptr_t lParam);
 
@@ -71,6 +102,15 @@ typedef struct
 
 /* the file dialog, and the hook's child window in it */
 static HWND dialog, child = { &dialog, 0 };
+/* the controls of the preview's template (PreviewDialogs.rc), dialog units taken as pixels */
+static const HWND template[] = {
+	{ &child, 0, 1000, ODT_STATIC, 10, 10, 140, 120 },
+	{ &child, 0, 1001, 0, 10, 124, 140, 134 },
+	{ &child, 0, 1002, ODT_BUTTON, 55, 136, 95, 176 },
+};
+static HWND controls[3];
+static HDC control_dcs[3];
+static char stock_icons[7];
 static OPENFILENAMEA *ofn;
 static char folder[PATH_SIZE], selection[PATH_SIZE];
 static FILE *out;
@@ -96,6 +136,22 @@ static int notify(unsigned code)
 	return send(WM_NOTIFY, 0, (intptr_t)&notification);
 }
 
+/* draws each owner-drawn control that was marked to be drawn again */
+static void paint(void)
+{
+	for (int i = 0; i < 3; i++)
+	{
+		HWND *control = &controls[i];
+		DRAWITEMSTRUCT item = { control->type, control->id, 0, ODA_DRAWENTIRE, control->enabled ? 0 : ODS_DISABLED,
+			control, &control_dcs[i], { 0, 0, control->right - control->left, control->bottom - control->top }, 0 };
+		if (control->type && control->visible && control->dirty)
+		{
+			control->dirty = 0;
+			send(WM_DRAWITEM, control->id, (intptr_t)&item);
+		}
+	}
+}
+
 static void open_folder(const char *path)
 {
 	snprintf(folder, PATH_SIZE, "%s", path ? path : "");
@@ -119,7 +175,14 @@ static int run(const char *function, OPENFILENAMEA *lpofn)
 		ofn->lpstrTitle ? ofn->lpstrTitle : "", filter, ofn->nFilterIndex, ofn->lpstrInitialDir ? ofn->lpstrInitialDir : "",
 		ofn->lpstrFile ? ofn->lpstrFile : "", ofn->lpstrDefExt ? ofn->lpstrDefExt : "", ofn->Flags);
 	selection[0] = 0;
+	for (int i = 0; i < 3; i++)
+	{
+		controls[i] = template[i];
+		controls[i].enabled = controls[i].visible = controls[i].dirty = 1;
+		control_dcs[i].window = &controls[i];
+	}
 	send(WM_INITDIALOG, 0, (intptr_t)ofn);
+	paint();
 	if (ofn->lpstrInitialDir && *ofn->lpstrInitialDir)
 		open_folder(ofn->lpstrInitialDir);
 	else
@@ -154,10 +217,15 @@ static int run(const char *function, OPENFILENAMEA *lpofn)
 				break;
 			}
 		}
+		else if (!strcmp(line, "preview") && controls[2].visible && controls[2].enabled)
+			send(WM_COMMAND, (BN_CLICKED << 16) | 1002, (intptr_t)&controls[2]);
+		else if (!strcmp(line, "preview"))
+			say("preview: the button can't be clicked");
 		else if (!strcmp(line, "cancel"))
 			break;
 		else
 			say("unknown action: %s", line);
+		paint();
 	}
 	if (result)
 		say("OK %s", selection);
@@ -209,4 +277,98 @@ int SetWindowLongA(HWND *hwnd, int index, int value)
 HWND *GetActiveWindow(void)
 {
 	return NULL;
+}
+
+HWND *GetDlgItem(HWND *hwnd, int id)
+{
+	return hwnd == &child && id >= 1000 && id <= 1002 ? &controls[id - 1000] : NULL;
+}
+
+int SetDlgItemTextA(HWND *hwnd, int id, const char *text)
+{
+	HWND *control = GetDlgItem(hwnd, id);
+	if (!control)
+		return 0;
+	say("text %d \"%s\"", id, text ? text : "");
+	return 1;
+}
+
+/* returns nonzero when the window was disabled before */
+int EnableWindow(HWND *hwnd, int enable)
+{
+	int was_disabled = !hwnd->enabled;
+	hwnd->enabled = enable != 0;
+	hwnd->dirty = 1;
+	say("%s %d", enable ? "enable" : "disable", hwnd->id);
+	return was_disabled;
+}
+
+int IsWindowEnabled(HWND *hwnd)
+{
+	return hwnd->enabled;
+}
+
+int SetWindowPos(HWND *hwnd, HWND *after, int x, int y, int cx, int cy, unsigned flags)
+{
+	if (flags & SWP_HIDEWINDOW)
+	{
+		hwnd->visible = 0;
+		say("hide %d", hwnd->id);
+	}
+	return 1;
+}
+
+int InvalidateRect(HWND *hwnd, const RECT *rect, int erase)
+{
+	hwnd->dirty = 1;
+	return 1;
+}
+
+HDC *CreateCompatibleDC(HDC *hdc)
+{
+	return calloc(1, sizeof(HDC));
+}
+
+int DeleteDC(HDC *hdc)
+{
+	free(hdc);
+	return 1;
+}
+
+/* bitmaps and icons handed from .NET are opaque: they are only held */
+void *SelectObject(HDC *hdc, void *object)
+{
+	void *previous = hdc->selected;
+	hdc->selected = object;
+	return previous;
+}
+
+int DeleteObject(void *object)
+{
+	return object != NULL;
+}
+
+int BitBlt(HDC *hdc, int x, int y, int cx, int cy, HDC *source, int x1, int y1, unsigned rop)
+{
+	say("BitBlt %d %d %d %d %d", hdc->window ? hdc->window->id : 0, x, y, cx, cy);
+	return 1;
+}
+
+int DrawFrameControl(HDC *hdc, RECT *rect, unsigned type, unsigned state)
+{
+	say("DrawFrameControl %d%s", hdc->window->id, state & DFCS_INACTIVE ? " inactive" : "");
+	return 1;
+}
+
+int DrawIcon(HDC *hdc, int x, int y, void *icon)
+{
+	say("DrawIcon %d %d %d", hdc->window->id, x, y);
+	return icon != NULL;
+}
+
+/* the stock icons, IDI_APPLICATION (32512) to IDI_SHIELD (32518) */
+void *LoadIconA(void *instance, const char *name)
+{
+	uintptr_t id = (uintptr_t)name;
+	return !instance && id >= 32512 && id <= 32518 ? &stock_icons[id - 32512] : NULL;
 }

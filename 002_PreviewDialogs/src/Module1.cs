@@ -24,6 +24,8 @@ internal class Module1
 	[DllImport("GDI32.dll")]
 	unsafe public static extern int DeleteObject( void* p0 );
 	[DllImport("GDI32.dll")]
+	unsafe public static extern int DeleteDC( HDC__* p0 );
+	[DllImport("GDI32.dll")]
 	unsafe public static extern int BitBlt( HDC__* p0 , int p1 , int p2 , int p3 , int p4 , HDC__* p5 , int p6 , int p7 , uint p8 );
 	[DllImport("GDI32.dll")]
 	unsafe public static extern void* SelectObject( HDC__* p0 , void* p1 );

@@ -1,7 +1,9 @@
 using System;
 using System.ComponentModel;
+using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Windows.Forms;
 
 namespace PreviewDialogs
 {
@@ -9,8 +11,12 @@ namespace PreviewDialogs
 	{
 		//Window messages and common dialog notifications
 		private const int MAX_PATH = 260;
+		private const ushort WM_DRAWITEM = 0x002B;
 		private const ushort WM_NOTIFY = 0x004E;
+		private const ushort WM_INITDIALOG = 0x0110;
+		private const ushort WM_COMMAND = 0x0111;
 		private const int CDN_FIRST = -601;
+		private const int CDN_SELCHANGE = CDN_FIRST - 1;
 		private const int CDN_FOLDERCHANGE = CDN_FIRST - 2;
 		private const int CDN_HELP = CDN_FIRST - 4;
 		private const int CDN_FILEOK = CDN_FIRST - 5;
@@ -18,6 +24,16 @@ namespace PreviewDialogs
 		private const uint CDM_GETFILEPATH = 0x0465;
 		private const uint CDM_GETFOLDERPATH = 0x0466;
 		private const int DWL_MSGRESULT = 0;
+		private const uint BN_CLICKED = 0;
+		private const uint SWP_HIDEWINDOW = 0x0080;
+		private const uint SWP_NOSIZE_NOMOVE_NOZORDER = 0x0007;
+		private const uint SRCCOPY = 0x00CC0020;
+		private const uint DFC_BUTTON = 4;
+		private const uint DFCS_BUTTONPUSH = 0x0010;
+		private const uint DFCS_INACTIVE = 0x0100;
+		private const int IDI_APPLICATION = 32512;
+		//The preview's dialog template in PreviewDialogs.rc
+		private const int IDD_PREVIEW = 100;
 
 		//Hook procedure of the dialog, held while the dialog runs
 		private OFNHookProcDelegate m_hookProc;
@@ -38,6 +54,7 @@ namespace PreviewDialogs
 			m_ofn.lpstrTitle = m_strTitle;
 			m_ofn.lpstrDefExt = m_strDefExt;
 			m_ofn.lpfnHook = m_hookProc;
+			m_ofn.lpTemplateName = new IntPtr(IDD_PREVIEW);
 		}
 
 		//Copies a string with its '\0's into a new ANSI buffer of at least size bytes
@@ -66,12 +83,42 @@ namespace PreviewDialogs
 		//Handles the messages of the dialog
 		private unsafe int HookProc(HWND__* hdlg, ushort uiMsg, uint wParam, IntPtr lParam)
 		{
-			if (uiMsg != WM_NOTIFY)
-				return 0;
+			switch (uiMsg)
+			{
+				case WM_INITDIALOG:
+					ClearPreview(hdlg);
+					if (!m_bShowPrevBtn)
+						Module1.SetWindowPos(Module1.GetDlgItem(hdlg, 1002), null, 0, 0, 0, 0, SWP_HIDEWINDOW | SWP_NOSIZE_NOMOVE_NOZORDER);
+					break;
+				case WM_DRAWITEM:
+					DrawItem((tagDRAWITEMSTRUCT*)lParam);
+					break;
+				case WM_COMMAND:
+					if ((wParam & 0xFFFF) == 1002 && (wParam >> 16) == BN_CLICKED)
+						ShowPreview(GetDialogPath(hdlg, CDM_GETFILEPATH));
+					break;
+				case WM_NOTIFY:
+					return OnNotify(hdlg, (_OFNOTIFYA*)lParam);
+			}
+			return 0;
+		}
 
-			_OFNOTIFYA* notify = (_OFNOTIFYA*)lParam;
+		//Handles the notifications of the dialog
+		private unsafe int OnNotify(HWND__* hdlg, _OFNOTIFYA* notify)
+		{
 			switch (notify->hdr.code)
 			{
+				case CDN_SELCHANGE:
+					ClearPreview(hdlg);
+					m_previewImage = GetPreview(GetDialogPath(hdlg, CDM_GETFILEPATH));
+					if (m_previewImage != null)
+					{
+						fixed (byte* text = Encoding.Default.GetBytes(m_previewImage.Width + " x " + m_previewImage.Height + "\0"))
+							Module1.SetDlgItemTextA(hdlg, 1001, (sbyte*)text);
+						Module1.EnableWindow(Module1.GetDlgItem(hdlg, 1002), 1);
+					}
+					Module1.InvalidateRect(Module1.GetDlgItem(hdlg, 1000), null, 1);
+					break;
 				case CDN_FILEOK:
 					FileName = GetDialogPath(hdlg, CDM_GETFILEPATH);
 					CancelEventArgs e = new CancelEventArgs();
@@ -95,6 +142,71 @@ namespace PreviewDialogs
 					break;
 			}
 			return 0;
+		}
+
+		//Gets the preview of the file: standart images loaded by the dialog itself, others by NeedRepaintPreview
+		private Image GetPreview(string path)
+		{
+			if (m_bStandartRep && IsImageFile(path))
+			{
+				try
+				{
+					return Image.FromFile(path);
+				}
+				catch
+				{
+					return null;
+				}
+			}
+			PreviewEventArgs e = new PreviewEventArgs(path);
+			OnNeedRepaintPreview(e);
+			return e.Preview;
+		}
+
+		//Draws the thumbnail centred in the preview box, and the preview button
+		private unsafe void DrawItem(tagDRAWITEMSTRUCT* item)
+		{
+			tagRECT* rc = &item->rcItem;
+			int width = rc->right - rc->left;
+			int height = rc->bottom - rc->top;
+			if (item->CtlID == 1000)
+			{
+				Bitmap thumb = (Bitmap)GetResampleThumb(m_previewImage, width, height);
+				if (thumb == null)
+					return;
+				HDC__* hdcThumb = Module1.CreateCompatibleDC(item->hDC);
+				void* hbmThumb = thumb.GetHbitmap().ToPointer();
+				void* hbmOld = Module1.SelectObject(hdcThumb, hbmThumb);
+				Module1.BitBlt(item->hDC, rc->left + (width - thumb.Width) / 2, rc->top + (height - thumb.Height) / 2,
+					thumb.Width, thumb.Height, hdcThumb, 0, 0, SRCCOPY);
+				Module1.SelectObject(hdcThumb, hbmOld);
+				Module1.DeleteObject(hbmThumb);
+				Module1.DeleteDC(hdcThumb);
+				thumb.Dispose();
+			}
+			else if (item->CtlID == 1002)
+			{
+				uint state = DFCS_BUTTONPUSH;
+				if (Module1.IsWindowEnabled(item->hwndItem) == 0)
+					state |= DFCS_INACTIVE;
+				Module1.DrawFrameControl(item->hDC, rc, DFC_BUTTON, state);
+				HICON__* icon = m_btnIcon != null ? (HICON__*)m_btnIcon.Handle.ToPointer() : Module1.LoadIconA(null, (sbyte*)IDI_APPLICATION);
+				Module1.DrawIcon(item->hDC, rc->left + (width - SystemInformation.IconSize.Width) / 2,
+					rc->top + (height - SystemInformation.IconSize.Height) / 2, icon);
+			}
+		}
+
+		//Shows the preview image at its full size
+		private void ShowPreview(string path)
+		{
+			using (Form form = new Form())
+			{
+				form.Text = path;
+				form.ClientSize = m_previewImage.Size;
+				form.BackgroundImage = m_previewImage;
+				form.BackgroundImageLayout = ImageLayout.None;
+				form.ShowDialog();
+			}
 		}
 	}
 }

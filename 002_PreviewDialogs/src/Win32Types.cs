@@ -63,6 +63,20 @@ namespace PreviewDialogs
 		public IntPtr pszFile;
 	}
 
+	//Win32 DRAWITEMSTRUCT structure, the lParam of WM_DRAWITEM
+	internal unsafe struct tagDRAWITEMSTRUCT
+	{
+		public uint CtlType;
+		public uint CtlID;
+		public uint itemID;
+		public uint itemAction;
+		public uint itemState;
+		public HWND__* hwndItem;
+		public HDC__* hDC;
+		public tagRECT rcItem;
+		public UIntPtr itemData;
+	}
+
 	//Win32 RECT structure
 	internal struct tagRECT
 	{
