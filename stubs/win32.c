@@ -169,7 +169,7 @@ static int run(const char *function, OPENFILENAMEA *lpofn)
 
 	out = output ? fopen(output, "a") : stdout;
 	ofn = lpofn;
-	for (const char *p = ofn->lpstrFilter; p && *p; p += strlen(p) + 1)
+	for (const char *p = ofn->lpstrFilter; p && *p && strlen(filter) + strlen(p) + 2 < sizeof filter; p += strlen(p) + 1)
 		strcat(strcat(filter, p), "|");
 	say("%s title \"%s\" filter \"%s\" index %u folder \"%s\" file \"%s\" ext \"%s\" flags 0x%08x", function,
 		ofn->lpstrTitle ? ofn->lpstrTitle : "", filter, ofn->nFilterIndex, ofn->lpstrInitialDir ? ofn->lpstrInitialDir : "",
