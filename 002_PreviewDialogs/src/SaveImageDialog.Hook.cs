@@ -26,7 +26,9 @@ namespace PreviewDialogs
 		private const int DWL_MSGRESULT = 0;
 		private const uint BN_CLICKED = 0;
 		private const uint SWP_HIDEWINDOW = 0x0080;
-		private const uint SWP_NOSIZE_NOMOVE_NOZORDER = 0x0007;
+		private const uint SWP_NOSIZE = 0x0001;
+		private const uint SWP_NOMOVE = 0x0002;
+		private const uint SWP_NOZORDER = 0x0004;
 		private const uint SRCCOPY = 0x00CC0020;
 		private const uint DFC_BUTTON = 4;
 		private const uint DFCS_BUTTONPUSH = 0x0010;
@@ -88,7 +90,7 @@ namespace PreviewDialogs
 				case WM_INITDIALOG:
 					ClearPreview(hdlg);
 					if (!m_bShowPrevBtn)
-						Module1.SetWindowPos(Module1.GetDlgItem(hdlg, 1002), null, 0, 0, 0, 0, SWP_HIDEWINDOW | SWP_NOSIZE_NOMOVE_NOZORDER);
+						Module1.SetWindowPos(Module1.GetDlgItem(hdlg, 1002), null, 0, 0, 0, 0, SWP_HIDEWINDOW | SWP_NOSIZE | SWP_NOMOVE | SWP_NOZORDER);
 					break;
 				case WM_DRAWITEM:
 					DrawItem((tagDRAWITEMSTRUCT*)lParam);
