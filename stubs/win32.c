@@ -31,6 +31,7 @@
 #define CDM_GETFILEPATH 0x0465
 #define CDM_GETFOLDERPATH 0x0466
 #define OFN_ENABLEHOOK 0x00000020
+#define OFN_FILEMUSTEXIST 0x00001000
 #define DWL_MSGRESULT 0
 #define PATH_SIZE 4096
 
@@ -207,6 +208,8 @@ static int run(const char *function, OPENFILENAMEA *lpofn)
 			notify(CDN_HELP);
 		else if (!strcmp(line, "ok") && !selection[0])
 			say("ok: no file selected");
+		else if (!strcmp(line, "ok") && ofn->Flags & OFN_FILEMUSTEXIST && stat(selection, &st))
+			say("ok: %s does not exist", selection);
 		else if (!strcmp(line, "ok"))
 		{
 			snprintf(ofn->lpstrFile, ofn->nMaxFile, "%s", selection);

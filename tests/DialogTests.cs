@@ -41,6 +41,10 @@ namespace PreviewDialogs.Tests
 			lines = Stub.Play(() => result = dialog.ShowDialog(), "select " + file, "cancel");
 			Assert.Equal(DialogResult.Cancel, result);
 			Assert.Equal("Cancel", lines.Last());
+
+			//A new file name is refused by open, and taken by save
+			Stub.Play(() => result = dialog.ShowDialog(), "select " + Path.Combine(m_folder, "new.png"), "ok");
+			Assert.Equal(dialog is OpenImageDialog ? DialogResult.Cancel : DialogResult.OK, result);
 		}
 
 		//Settings reach the dialog; the folder, filter and help that the user picks come back

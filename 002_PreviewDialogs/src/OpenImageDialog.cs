@@ -9,6 +9,7 @@ namespace PreviewDialogs
 	{
 		public OpenImageDialog(IContainer container) : base(container)
 		{
+			CheckFileExists = true;
 		}
 
 		//Shows Win32 open file dialog

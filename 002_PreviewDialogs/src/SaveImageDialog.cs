@@ -56,7 +56,7 @@ namespace PreviewDialogs
 		private IntPtr m_hInstance;
 		private int m_nFilterIndex = 1;
 
-		private bool m_bCheckFileExists = true;
+		private bool m_bCheckFileExists = false;
 		private bool m_bCheckPathExists = true;
 		private bool m_bNoDerefLinks = false;
 		private bool m_bCreatePrompt = false;
@@ -92,7 +92,7 @@ namespace PreviewDialogs
 				//application domain.
 				new LicenseValidator();
 
-			m_bCheckFileExists = true;
+			m_bCheckFileExists = false;
 			m_bCheckPathExists = true;
 			m_bShowPrevBtn = true;
 			m_bValidateNames = true;
@@ -124,7 +124,7 @@ namespace PreviewDialogs
 				//application domain.
 				new LicenseValidator();
 
-			m_bCheckFileExists = true;
+			m_bCheckFileExists = false;
 			m_bCheckPathExists = true;
 			m_bShowPrevBtn = true;
 			m_bValidateNames = true;
@@ -377,7 +377,7 @@ namespace PreviewDialogs
 			set { m_strFilter = value; }
 		}
 		//Property check file exists
-		[DefaultValue(true),
+		[DefaultValue(false),
 		Description("Indicating whether the dialog box displays a warning if the user specifies a file name that does not exist.")]
 		public bool CheckFileExists
 		{
