@@ -1,5 +1,5 @@
 /* win32.c: a stand-in for the Windows common file dialog (Comdlg32.dll) and the User32/GDI32
-   calls that Module1.cs declares. It is not Windows. It plays the dialog from a script of the
+   calls that NativeMethods.cs declares. It is not Windows. It plays the dialog from a script of the
    user's actions, one a line, from the file named by WIN32STUB_INPUT, else standard input, and
    prints what the dialog shows to standard output, or appends it to the file named by
    WIN32STUB_OUTPUT. Actions: select PATH, type N, help, preview, ok, cancel. */

@@ -15,7 +15,7 @@ namespace PreviewDialogs
 		//Shows Win32 open file dialog
 		internal override bool GetFileName(OpenFileName ofn)
 		{
-			return Module1.GetOpenFileNameA(ofn);
+			return NativeMethods.GetOpenFileNameA(ofn);
 		}
 	}
 }

@@ -71,14 +71,14 @@ namespace PreviewDialogs
 		//Shows Win32 save file dialog
 		internal virtual bool GetFileName(OpenFileName ofn)
 		{
-			return Module1.GetSaveFileNameA(ofn);
+			return NativeMethods.GetSaveFileNameA(ofn);
 		}
 
 		//Gets the selected file or the open folder of the dialog
 		private unsafe string GetDialogPath(HWND__* hdlg, uint message)
 		{
 			sbyte* buffer = stackalloc sbyte[MAX_PATH];
-			Module1.SendMessageA(Module1.GetParent(hdlg), message, MAX_PATH, new IntPtr(buffer));
+			NativeMethods.SendMessageA(NativeMethods.GetParent(hdlg), message, MAX_PATH, new IntPtr(buffer));
 			return Marshal.PtrToStringAnsi(new IntPtr(buffer));
 		}
 
@@ -90,7 +90,7 @@ namespace PreviewDialogs
 				case WM_INITDIALOG:
 					ClearPreview(hdlg);
 					if (!m_bShowPrevBtn)
-						Module1.SetWindowPos(Module1.GetDlgItem(hdlg, 1002), null, 0, 0, 0, 0, SWP_HIDEWINDOW | SWP_NOSIZE | SWP_NOMOVE | SWP_NOZORDER);
+						NativeMethods.SetWindowPos(NativeMethods.GetDlgItem(hdlg, 1002), null, 0, 0, 0, 0, SWP_HIDEWINDOW | SWP_NOSIZE | SWP_NOMOVE | SWP_NOZORDER);
 					break;
 				case WM_DRAWITEM:
 					DrawItem((tagDRAWITEMSTRUCT*)lParam);
@@ -116,10 +116,10 @@ namespace PreviewDialogs
 					if (m_previewImage != null)
 					{
 						fixed (byte* text = Encoding.Default.GetBytes(m_previewImage.Width + " x " + m_previewImage.Height + "\0"))
-							Module1.SetDlgItemTextA(hdlg, 1001, (sbyte*)text);
-						Module1.EnableWindow(Module1.GetDlgItem(hdlg, 1002), 1);
+							NativeMethods.SetDlgItemTextA(hdlg, 1001, (sbyte*)text);
+						NativeMethods.EnableWindow(NativeMethods.GetDlgItem(hdlg, 1002), 1);
 					}
-					Module1.InvalidateRect(Module1.GetDlgItem(hdlg, 1000), null, 1);
+					NativeMethods.InvalidateRect(NativeMethods.GetDlgItem(hdlg, 1000), null, 1);
 					break;
 				case CDN_FILEOK:
 					FileName = GetDialogPath(hdlg, CDM_GETFILEPATH);
@@ -128,7 +128,7 @@ namespace PreviewDialogs
 					if (e.Cancel)
 					{
 						//Keeps the dialog open
-						Module1.SetWindowLongA(hdlg, DWL_MSGRESULT, 1);
+						NativeMethods.SetWindowLongA(hdlg, DWL_MSGRESULT, 1);
 						return 1;
 					}
 					break;
@@ -176,24 +176,24 @@ namespace PreviewDialogs
 				Bitmap thumb = (Bitmap)GetResampleThumb(m_previewImage, width, height);
 				if (thumb == null)
 					return;
-				HDC__* hdcThumb = Module1.CreateCompatibleDC(item->hDC);
+				HDC__* hdcThumb = NativeMethods.CreateCompatibleDC(item->hDC);
 				void* hbmThumb = thumb.GetHbitmap().ToPointer();
-				void* hbmOld = Module1.SelectObject(hdcThumb, hbmThumb);
-				Module1.BitBlt(item->hDC, rc->left + (width - thumb.Width) / 2, rc->top + (height - thumb.Height) / 2,
+				void* hbmOld = NativeMethods.SelectObject(hdcThumb, hbmThumb);
+				NativeMethods.BitBlt(item->hDC, rc->left + (width - thumb.Width) / 2, rc->top + (height - thumb.Height) / 2,
 					thumb.Width, thumb.Height, hdcThumb, 0, 0, SRCCOPY);
-				Module1.SelectObject(hdcThumb, hbmOld);
-				Module1.DeleteObject(hbmThumb);
-				Module1.DeleteDC(hdcThumb);
+				NativeMethods.SelectObject(hdcThumb, hbmOld);
+				NativeMethods.DeleteObject(hbmThumb);
+				NativeMethods.DeleteDC(hdcThumb);
 				thumb.Dispose();
 			}
 			else if (item->CtlID == 1002)
 			{
 				uint state = DFCS_BUTTONPUSH;
-				if (Module1.IsWindowEnabled(item->hwndItem) == 0)
+				if (NativeMethods.IsWindowEnabled(item->hwndItem) == 0)
 					state |= DFCS_INACTIVE;
-				Module1.DrawFrameControl(item->hDC, rc, DFC_BUTTON, state);
-				HICON__* icon = m_btnIcon != null ? (HICON__*)m_btnIcon.Handle.ToPointer() : Module1.LoadIconA(null, (sbyte*)IDI_APPLICATION);
-				Module1.DrawIcon(item->hDC, rc->left + (width - SystemInformation.IconSize.Width) / 2,
+				NativeMethods.DrawFrameControl(item->hDC, rc, DFC_BUTTON, state);
+				HICON__* icon = m_btnIcon != null ? (HICON__*)m_btnIcon.Handle.ToPointer() : NativeMethods.LoadIconA(null, (sbyte*)IDI_APPLICATION);
+				NativeMethods.DrawIcon(item->hDC, rc->left + (width - SystemInformation.IconSize.Width) / 2,
 					rc->top + (height - SystemInformation.IconSize.Height) / 2, icon);
 			}
 		}

@@ -293,8 +293,8 @@ namespace PreviewDialogs
 				m_previewImage.Dispose();
 			}
 			m_previewImage = null;
-			Module1.SetDlgItemTextA(hdlg, 1001, null);
-			Module1.EnableWindow(Module1.GetDlgItem(hdlg, 1002), 0);
+			NativeMethods.SetDlgItemTextA(hdlg, 1001, null);
+			NativeMethods.EnableWindow(NativeMethods.GetDlgItem(hdlg, 1002), 0);
 		}
 
 		//All events invoking
@@ -525,7 +525,7 @@ namespace PreviewDialogs
 			//Temporary association, for working our callback function GetActiveWindow must return a window
 			//from which dialog box was invoked.
 			IntPtr hParent;
-			unsafe { hParent = new IntPtr(Module1.GetActiveWindow()); }
+			unsafe { hParent = new IntPtr(NativeMethods.GetActiveWindow()); }
             m_ofn.hwndOwner = hParent;
     
 			if (GetFileName(m_ofn) != true)

@@ -3,7 +3,7 @@ using System.Security;
 using System.Runtime.InteropServices;
 using PreviewDialogs;
 
-internal class Module1
+internal class NativeMethods
 {
 	//Calls Win32 API function
 
