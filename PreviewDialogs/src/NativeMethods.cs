@@ -12,51 +12,51 @@ internal class NativeMethods
 	[DllImport("Comdlg32.dll", CharSet=CharSet.Auto)]
 	public static extern bool GetSaveFileNameA([In(), Out()] OpenFileName ofn);
 	[DllImport("User32.dll")]
-	unsafe public static extern int SetWindowPos( HWND__* p0 , HWND__* p1 , int p2 , int p3 , int p4 , int p5 , uint p6 );
+	unsafe public static extern int SetWindowPos( HWND__* hWnd , HWND__* hWndInsertAfter , int X , int Y , int cx , int cy , uint uFlags );
 	[DllImport("User32.dll")]
-	unsafe public static extern int GetWindowRect( HWND__* p0 , tagRECT* p1 );
+	unsafe public static extern int GetWindowRect( HWND__* hWnd , tagRECT* lpRect );
 	[DllImport("User32.dll")]
-	unsafe public static extern HWND__* GetDlgItem( HWND__* p0 , int p1 );
+	unsafe public static extern HWND__* GetDlgItem( HWND__* hDlg , int nIDDlgItem );
 	[DllImport("User32.dll")]
-	unsafe public static extern int EnableWindow( HWND__* p0 , int p1 );
+	unsafe public static extern int EnableWindow( HWND__* hWnd , int bEnable );
 	[DllImport("User32.dll")]
-	unsafe public static extern int SetDlgItemTextA( HWND__* p0 , int p1 , sbyte* p2 );
+	unsafe public static extern int SetDlgItemTextA( HWND__* hDlg , int nIDDlgItem , sbyte* lpString );
 	[DllImport("GDI32.dll")]
-	unsafe public static extern int DeleteObject( void* p0 );
+	unsafe public static extern int DeleteObject( void* ho );
 	[DllImport("GDI32.dll")]
-	unsafe public static extern int DeleteDC( HDC__* p0 );
+	unsafe public static extern int DeleteDC( HDC__* hdc );
 	[DllImport("GDI32.dll")]
-	unsafe public static extern int BitBlt( HDC__* p0 , int p1 , int p2 , int p3 , int p4 , HDC__* p5 , int p6 , int p7 , uint p8 );
+	unsafe public static extern int BitBlt( HDC__* hdc , int x , int y , int cx , int cy , HDC__* hdcSrc , int x1 , int y1 , uint rop );
 	[DllImport("GDI32.dll")]
-	unsafe public static extern void* SelectObject( HDC__* p0 , void* p1 );
+	unsafe public static extern void* SelectObject( HDC__* hdc , void* h );
 	[DllImport("GDI32.dll")]
-	unsafe public static extern HBITMAP__* CreateCompatibleBitmap( HDC__* p0 , int p1 , int p2 );
+	unsafe public static extern HBITMAP__* CreateCompatibleBitmap( HDC__* hdc , int cx , int cy );
 	[DllImport("User32.dll")]
-	unsafe public static extern int GetClientRect( HWND__* p0 , tagRECT* p1 );
+	unsafe public static extern int GetClientRect( HWND__* hWnd , tagRECT* lpRect );
 	[DllImport("GDI32.dll")]
-	unsafe public static extern HDC__* CreateCompatibleDC( HDC__* p0 );
+	unsafe public static extern HDC__* CreateCompatibleDC( HDC__* hdc );
 	[DllImport("User32.dll")]
-	unsafe public static extern HDC__* GetDC( HWND__* p0 );
+	unsafe public static extern HDC__* GetDC( HWND__* hWnd );
 	[DllImport("User32.dll")]
-	unsafe public static extern int InvalidateRect( HWND__* p0 , tagRECT* p1 , int p2 );
+	unsafe public static extern int InvalidateRect( HWND__* hWnd , tagRECT* lpRect , int bErase );
 	[DllImport("User32.dll")]
-	unsafe public static extern HWND__* GetParent( HWND__* p0 );
+	unsafe public static extern HWND__* GetParent( HWND__* hWnd );
 	[DllImport("User32.dll")]
-	unsafe public static extern int SendMessageA( HWND__* p0, uint p1, uint p2, System.IntPtr p3 );
+	unsafe public static extern int SendMessageA( HWND__* hWnd, uint Msg, uint wParam, System.IntPtr lParam );
 	[DllImport("User32.dll")]
-	unsafe public static extern int SetPropA( HWND__* p0 , sbyte* p1 , void* p2 );
+	unsafe public static extern int SetPropA( HWND__* hWnd , sbyte* lpString , void* hData );
 	[DllImport("User32.dll")]
-	unsafe public static extern int SetWindowLongA( HWND__* p0 , int p1 , int p2 );
+	unsafe public static extern int SetWindowLongA( HWND__* hWnd , int nIndex , int dwNewLong );
 	[DllImport("User32.dll")]
 	unsafe public static extern HWND__* GetDesktopWindow();
 	[DllImport("User32.dll")]
-	unsafe public static extern int DrawIcon( HDC__* p0 , int p1 , int p2 , HICON__* p3 );
+	unsafe public static extern int DrawIcon( HDC__* hDC , int X , int Y , HICON__* hIcon );
 	[DllImport("User32.dll")]
-	unsafe public static extern HICON__* LoadIconA( HINSTANCE__* p0 , sbyte* p1 );
+	unsafe public static extern HICON__* LoadIconA( HINSTANCE__* hInstance , sbyte* lpIconName );
 	[DllImport("User32.dll")]
-	unsafe public static extern int DrawFrameControl( HDC__* p0 , tagRECT* p1 , uint p2 , uint p3 );
+	unsafe public static extern int DrawFrameControl( HDC__* hdc , tagRECT* lprc , uint uType , uint uState );
 	[DllImport("User32.dll")]
-	unsafe public static extern int IsWindowEnabled( HWND__* p0 );
+	unsafe public static extern int IsWindowEnabled( HWND__* hWnd );
 	[DllImport("Comdlg32.dll")]
 	unsafe public static extern uint CommDlgExtendedError();
 	[DllImport("User32.dll")]
