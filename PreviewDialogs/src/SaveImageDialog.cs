@@ -234,13 +234,9 @@ namespace PreviewDialogs
 			//create the grahics object
 			Graphics g = Graphics.FromImage(bThumbnail);
 
-			InterpolationMode interpMode;
-
-			interpMode = InterpolationMode.HighQualityBicubic;
-
 			//configure the graphics object
 
-			g.InterpolationMode = interpMode;
+			g.InterpolationMode = InterpolationMode.HighQualityBicubic;
 	
 			//create the destination rectangle
 
@@ -524,9 +520,7 @@ namespace PreviewDialogs
 
 			//Temporary association, for working our callback function GetActiveWindow must return a window
 			//from which dialog box was invoked.
-			IntPtr hParent;
-			unsafe { hParent = new IntPtr(NativeMethods.GetActiveWindow()); }
-            m_ofn.hwndOwner = hParent;
+			unsafe { m_ofn.hwndOwner = new IntPtr(NativeMethods.GetActiveWindow()); }
     
 			if (GetFileName(m_ofn) != true)
 				return DialogResult.Cancel;
