@@ -146,7 +146,7 @@ namespace PreviewDialogs
 			return 0;
 		}
 
-		//Gets the preview of the file: standart images loaded by the dialog itself, others by NeedRepaintPreview
+		//Gets the preview of the file: standard images loaded by the dialog itself, others by NeedRepaintPreview
 		private Image GetPreview(string path)
 		{
 			if (m_bStandartRep && IsImageFile(path))
